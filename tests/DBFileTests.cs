@@ -35,12 +35,8 @@ namespace FenveTo.Tests
 			using (BinaryWriter bw = new BinaryWriter(File.Create(path))) {
 				bw.Write(header);
 				bw.Write(count);
+				bw.Write(0);	// total length, written at the end
 				int offset = 2064;
-				for (int i = 0; i < count; i++) {
-					offset += 7 + clip(i, first).Length;
-				}
-				bw.Write(offset - 2064);
-				offset = 2064;
 				for (int i = 0; i < count; i++) {
 					bw.Write(offset);
 					offset += 7 + clip(i, first).Length;
@@ -60,6 +56,8 @@ namespace FenveTo.Tests
 					}
 					bw.Write(data);
 				}
+				bw.Seek(12, SeekOrigin.Begin);
+				bw.Write(offset - 2064);
 			}
 			return path;
 		}
