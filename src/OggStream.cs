@@ -111,7 +111,7 @@ namespace FenveTo
 			set
 			{
 				// Check if this is a streamheader-tagged stream
-				if (value[0] == 0x78 || value[1] == 0xDA)
+				if (value[0] == 0x78 && value[1] == 0xDA)
 				{
 					_streamheader = value;
 				}
