@@ -247,9 +247,15 @@ namespace FenveTo
 			// FileMode.Create overwrites an existing file. Only the raw bytestream is written,
 			// without a stream header.
 			Stream outstream = File.Open(filename, FileMode.Create);
-			BinaryWriter binwriter = new BinaryWriter(outstream);
-			binwriter.Write(Bytestream);
-			outstream.Close();
+			try
+			{
+				BinaryWriter binwriter = new BinaryWriter(outstream);
+				binwriter.Write(Bytestream);
+			}
+			finally
+			{
+				outstream.Close();
+			}
 		}
 
 		/// <summary>
