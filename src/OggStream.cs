@@ -231,9 +231,7 @@ namespace FenveTo
 		{
 			get
 			{
-                csvorbis.Comment comment = aVorbisFile.getComment(-1);
-				
-				return comment.ToString();
+                return aVorbisFile.getComment(-1).ToString();
 			}
 		}
 
