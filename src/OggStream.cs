@@ -271,7 +271,7 @@ namespace FenveTo
 
 			// Clips longer than 0x7FFF bytes use the linear form, because Length - 4 would no
 			// longer fit in a signed 16-bit field.
-			if (Length > 0x7FFF)
+			if (Length > Int16.MaxValue)
 			{
 				// Linear
 				streamheader[2] = 0;
